@@ -360,7 +360,7 @@ namespace BRATEVEL.Common
                 }
             }
             //Otherwise treat as an integer
-            if (int.TryParse(SVal, NumberStyles.None, CultureInfo.InvariantCulture, out Result))
+            if (int.TryParse(SVal, NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out Result))
                 return Result;
             return Default;  
 
@@ -443,7 +443,7 @@ namespace BRATEVEL.Common
                 }
             }
             //Otherwise treat as an long
-            if (long.TryParse(SVal, NumberStyles.None, CultureInfo.InvariantCulture, out Result))
+            if (long.TryParse(SVal, NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out Result))
                 return Result;
             return Default;  
 
