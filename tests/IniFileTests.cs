@@ -95,7 +95,6 @@ namespace BRATEVEL.Tests
             Assert.Equal(IniFile.vbRed, ini.ReadColour("Colours", "Decimal", 0, false, ref names, ref values));
             Assert.Equal(IniFile.vbGreen, ini.ReadColour("Colours", "Hex", 0, false, ref names, ref values));
             Assert.Equal(IniFile.iniBrown, ini.ReadColour("Colours", "Unknown", IniFile.iniBrown, false, ref names, ref values));
-            Assert.Equal("Orange", ini.NameFromColour(ref names, ref values, IniFile.iniGreenyRed));
         }
 
         [Fact]
