@@ -169,12 +169,10 @@ static int copy_out(void *buffer, int size, const void *answer, size_t len, int 
     char *b = buffer;
     size_t room;
     if (size <= 0) return 0;
-    room = (size_t)size - (list ? 2 : 1);
     if (list && size < 2) { memset(b, 0, unit); return 0; }
-    if (list && len + 1 <= (size_t)size) room = len;
-    if (len < room) room = len;
+    room = len + list < (size_t)size ? len : (size_t)size - 1 - list;
     memcpy(b, answer, room * unit);
-    memset(b + room * unit, 0, (list && room + 2 <= (size_t)size ? 2 : 1) * unit);
+    memset(b + room * unit, 0, (1 + list) * unit);
     return (int)room;
 }
 
