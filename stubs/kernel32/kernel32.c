@@ -139,26 +139,21 @@ static char *profile_get(const char *section, const char *key, const char *def,
                 used += strlen(buf) + 1;
             }
     } else if (find_section(&p, section, &first, &end)) {
-        for (i = first + 1; i < end; i++) {
-            if (!key_value(p.lines[i], buf, sizeof buf, &k, &v)) continue;
-            if (key == NULL) {
+        if (key != NULL) {
+            long at = find_key(&p, first, end, key);
+            if (at >= 0 && key_value(p.lines[at], buf, sizeof buf, &k, &v)) def = v;
+        } else for (i = first + 1; i < end; i++)
+            if (key_value(p.lines[i], buf, sizeof buf, &k, &v)) {
                 strcpy(out + used, k);
                 used += strlen(k) + 1;
-            } else if (strcasecmp(k, key) == 0) {
-                strcpy(out, v);
-                used = strlen(v);
-                unload(&p);
-                *len = used;
-                return out;
             }
-        }
     }
-    unload(&p);
     if (!*list) {
         free(out);
         out = strdup(def ? def : "");
         used = strlen(out);
     }
+    unload(&p);
     *len = used;
     return out;
 }
@@ -262,8 +257,7 @@ int WritePrivateProfileString(const char *section, const char *key, const char *
     at = end;
     while (has && at > first + 1 && blank(p.lines[at - 1])) at--;
     for (i = 0; i < p.count; i++) {
-        int in_section = has && i >= first && i < end;
-        if (has && key == NULL && in_section) continue;
+        if (has && key == NULL && i >= first && i < end) continue;
         if (has && added && found < 0 && i == at) fprintf(f, "%s%s", added, p.eol);
         if ((long)i == found) {
             if (added) fprintf(f, "%s%s", added, p.eol);
