@@ -14,6 +14,7 @@
 
 typedef struct {
     char *text;     /* whole file, lines cut at their ends */
+    size_t size;    /* its length before the cutting */
     char **lines;
     size_t count;
     const char *eol;
@@ -35,7 +36,7 @@ static void load(Profile *p, const char *file)
     long len = 0;
     char *s;
 
-    p->text = NULL; p->lines = NULL; p->count = 0; p->eol = "\n";
+    p->text = NULL; p->size = 0; p->lines = NULL; p->count = 0; p->eol = "\n";
     if (!f) return;
     fseek(f, 0, SEEK_END);
     len = ftell(f);
@@ -44,6 +45,7 @@ static void load(Profile *p, const char *file)
     len = (long)fread(p->text, 1, len, f);
     fclose(f);
     p->text[len] = 0;
+    p->size = (size_t)len;
     p->lines = malloc((len + 1) * sizeof(char *));
     if (strstr(p->text, "\r\n")) p->eol = "\r\n";
     for (s = p->text; *s; ) {
@@ -130,7 +132,7 @@ static char *profile_get(const char *section, const char *key, const char *def,
     size_t i, first, end, used = 0;
 
     load(&p, file);
-    out = malloc(p.text ? strlen(p.text) + 2 : 1);
+    out = malloc(p.size + 2);
     *list = section == NULL || key == NULL;
     if (section == NULL) {
         for (i = 0; i < p.count; i++)
