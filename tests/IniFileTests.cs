@@ -30,7 +30,7 @@ namespace BRATEVEL.Tests
             ini.WriteBool("Main", "Flag", true);
             ini.WriteInt("Main", "Int", -42);
             ini.WriteIntHex("Main", "Hex", -2);
-            ini.WriteLong("Main", "Long", 1L << 40);
+            ini.WriteLong("Main", "Long", -(1L << 40));
             ini.WriteDouble("Main", "Double", 2.5);
 
             Assert.Equal("Value", ini.ReadString("Main", "Name", "", false));
@@ -39,7 +39,8 @@ namespace BRATEVEL.Tests
             Assert.True(ini.ReadBool("Main", "Flag", false, false));
             Assert.Equal(-42, ini.ReadInt("Main", "Int", 0, false));
             Assert.Equal(-2, ini.ReadIntHex("Main", "Hex", 0, false));
-            Assert.Equal(1L << 40, ini.ReadLong("Main", "Long", 0, false));
+            Assert.Equal(-42, ini.ReadIntHex("Main", "Int", 0, false));
+            Assert.Equal(-(1L << 40), ini.ReadLong("Main", "Long", 0, false));
             Assert.Equal(2.5, ini.ReadDouble("Main", "Double", 0, false));
         }
 
@@ -106,6 +107,9 @@ namespace BRATEVEL.Tests
             ini.WriteString("Second", "C", "3");
 
             Assert.Equal(new[] { "First", "Second" }, ini.ReadSections());
+            for (int n = 0; n < 40; n++)
+                ini.WriteString("Section" + n, "Key", "1");
+            Assert.Equal(42, ini.ReadSections().Length);
             Assert.Equal(new[] { "A", "B" }, ini.ReadKeys("First"));
             Assert.Empty(ini.ReadKeys("Absent"));
             Assert.True(ini.SectionExists("second"));

@@ -402,7 +402,7 @@ namespace BRATEVEL.Common
             }
 
             //Otherwise treat as an Int (Base 10 No Hexadecimal character present
-            if (int.TryParse(SVal, NumberStyles.None, CultureInfo.InvariantCulture, out Result))
+            if (int.TryParse(SVal, NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out Result))
                 return Result;
             return Default;  
 
