@@ -122,7 +122,7 @@ namespace BRATEVEL.Common
 
         public string[] ReadSections()
         {
-            byte[] bytes = new byte[65535];
+            byte[] bytes = new byte[maxReadLen];
             int bytesReturned = GetPrivateProfileString(null, null, null, bytes, bytes.Length, iniFilePath);
 
             // Returns null, not an empty array, when the file is missing or has no sections.
@@ -139,7 +139,7 @@ namespace BRATEVEL.Common
         public bool SectionExists(string Section)
         {
             string[] sections;
-            byte[] bytes = new byte[65535];
+            byte[] bytes = new byte[maxReadLen];
             int bytesReturned = GetPrivateProfileString(null, null, null, bytes, bytes.Length, iniFilePath);
 
             if (bytesReturned == 0)
@@ -163,7 +163,7 @@ namespace BRATEVEL.Common
 
         public string[] ReadKeys(string Section)
         {
-            byte[] bytes = new byte[65535];
+            byte[] bytes = new byte[maxReadLen];
             int bytesReturned = GetPrivateProfileString(Section, null, null, bytes, bytes.Length, iniFilePath);
             if (bytesReturned != 0)
                 return new ASCIIEncoding().GetString(bytes, 0, bytesReturned - 1).Split((char)0);
@@ -173,7 +173,7 @@ namespace BRATEVEL.Common
 
         public bool KeyExists(string Section, string Key)
         {
-            byte[] bytes = new byte[65535];
+            byte[] bytes = new byte[maxReadLen];
             int bytesReturned = GetPrivateProfileString(Section, null, null, bytes, bytes.Length, iniFilePath);
             if (bytesReturned == 0)
                 return false;
@@ -579,7 +579,7 @@ namespace BRATEVEL.Common
             ColVals = new int[25];
 
             ColNames[0] = "Black";
-            ColVals[0] = 0;
+            ColVals[0] = vbBlack;
             ColNames[1] = "White";
             ColVals[1] = vbWhite;
             ColNames[2] = "Red";
