@@ -558,13 +558,13 @@ namespace BRATEVEL.Common
         /// <summary>
         /// Local Functions
         /// </summary>
-        /// <param name="ALong"></param>
+        /// <param name="Value"></param>
         /// <returns></returns>
-        private string IntHexStr(int ALong)
+        private string IntHexStr(int Value)
         {
             // Eight uppercase digits, with two's complement for negatives: 255 gives "0x000000FF",
             // and -1 gives "0xFFFFFFFF".
-            return ("0x" + ALong.ToString("X8", CultureInfo.InvariantCulture));
+            return ("0x" + Value.ToString("X8", CultureInfo.InvariantCulture));
         }
 
 
