@@ -546,12 +546,9 @@ namespace BRATEVEL.Common
         /// </summary>
         public void WriteColour(string SectName, string KeyName, int NewValue, ref string[] ColNames, ref int[] ColValues)
         {
-            string SValue;
-
             // Listed colours are written by name and others as "0x" with at least six hex digits.
             // ReadColour accepts either form back.
-            SValue = NameFromColour(ref ColNames, ref ColValues, NewValue);
-            WriteString(SectName, KeyName, SValue);
+            WriteString(SectName, KeyName, NameFromColour(ref ColNames, ref ColValues, NewValue));
         }
 
 

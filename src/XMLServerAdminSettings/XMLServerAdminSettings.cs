@@ -193,12 +193,9 @@ namespace BRATEVEL.XMLServerAdminSettings
             }
 
 
-            XmlNode documentElement = doc.DocumentElement;
-
-
             // The indexer matches the qualified name, so this relies on the elements carrying no
             // prefix, as Write produces them.
-            ReadSettingsXMLVersion1((XmlNode)documentElement["Settings"], ref languageName);
+            ReadSettingsXMLVersion1(doc.DocumentElement["Settings"], ref languageName);
         }
 
         private void ReadSettingsXMLVersion1(XmlNode settingsNode, ref string languageName)
